@@ -1,0 +1,51 @@
+using UnityEngine;
+using RiptideNetworking;
+public class BombPickup : MonoBehaviour
+{
+    public static BombPickup Singleton;
+
+    private void Awake()
+    {
+        // Destroy happens at frame end, so Singleton still ends up pointing at this duplicate.
+        if (Singleton)
+            Destroy(gameObject);
+
+        Singleton = this;
+    }
+
+    /// <summary>
+    /// OnDestroy on a destroyed duplicate also clears Singleton, even when another instance is
+    /// still alive.
+    /// </summary>
+    private void OnDestroy()
+    {
+        Singleton = null;
+    }
+
+    private void OnCollisionEnter(Collision other)
+    {
+        if(other.transform.tag == "Player")
+        {
+            // Only attackers can pick it up; defenders touching it do nothing.
+            if (!other.transform.GetComponent<ClientPlayer>().isAttacker)
+                return;
+
+            // Whoever touched it, the local player is the one marked as holder, and the server is
+            // told.
+            ClientPlayer.localPlayer.isBombHolder = true;
+            WeaponManager.Singleton.GiveBomb();
+            Message msg = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerID.pickedUpBomb);
+            NetworkManager.Singleton.Client.Send(msg);
+        }
+    }
+
+    [MessageHandler((ushort)ServerToClientID.destroyBombPickup)]
+    private static void ReceiveDestroyBombPickup(Message message)
+    {
+        // Guards against the message arriving after the pickup is already gone.
+        if (Singleton == null)
+            return;
+
+        Destroy(Singleton.gameObject);
+    }
+}

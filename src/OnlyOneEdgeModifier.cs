@@ -1,0 +1,60 @@
+using UnityEngine.UI.ProceduralImage;
+
+/// Rounds only one side of an image.
+/// Note: for this to work, an actual (round) sprite must be used. (E.g. not the default ui sprite)
+[ModifierID("Only One Edge")]
+public class OnlyOneEdgeModifier : ProceduralImageModifier
+{
+	[UnityEngine.SerializeField]
+	private float radius;
+	[UnityEngine.SerializeField]
+	private ProceduralImageEdge side;
+
+	public float Radius
+	{
+		get { return radius; }
+		set
+		{
+			radius = value;
+			_Graphic.SetVerticesDirty();
+		}
+	}
+
+	public ProceduralImageEdge Side
+	{
+		get { return side; }
+		set
+		{
+			// Unlike Radius, changing Side does not mark vertices dirty, so the image may not
+			// redraw until something else does.
+			side = value;
+		}
+	}
+
+	public override UnityEngine.Vector4 CalculateRadius(UnityEngine.Rect imageRect)
+	{
+		// Only the Left case leaves the unrounded corners at zero; the other cases put fixed
+		// values in those corners.
+		switch (side)
+		{
+			case ProceduralImageEdge.Top:
+				return new UnityEngine.Vector4(radius, radius, 10, 10);
+			case ProceduralImageEdge.Right:
+				return new UnityEngine.Vector4(45, radius, radius, 73);
+			case ProceduralImageEdge.Bottom:
+				return new UnityEngine.Vector4(46, 35, radius, radius);
+			case ProceduralImageEdge.Left:
+				return new UnityEngine.Vector4(radius, 0, 0, radius);
+			default:
+				return new UnityEngine.Vector4(0, 0, 0, 0);
+		}
+	}
+
+	public enum ProceduralImageEdge
+	{
+		Top,
+		Bottom,
+		Left,
+		Right
+	}
+}

@@ -1,0 +1,84 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using RiptideNetworking;
+using DG.Tweening;
+
+public class Revolver : MonoBehaviour, Weapon
+{
+    [SerializeField] private Transform tip;
+    [SerializeField] private WeaponData data;
+
+    public GameObject Mesh => gameObject;
+    public Transform Tip => tip;
+    public WeaponData Data => data;
+    public bool isBought { get; set; }
+
+    public int ammoInClip { get; set; }
+
+    private Transform cam;
+
+    private void Start()
+    {
+        ammoInClip = data.clipAmmoCount;
+        try
+        {
+            cam = Camera.main.transform;
+        }
+        catch
+        {
+            Debug.Log("Not Local Player");
+        }
+    }
+
+    public void Shoot(Vector3? targetPos = null)
+    {
+        GetComponent<AudioSource>().PlayOneShot(data.sound);
+        GameObject bullet = Instantiate(Data.bullet, tip.position, Quaternion.identity);
+
+        if (targetPos == null)
+        {
+            Vector3 worldTarget = cam.position + cam.forward * 1000f;
+            bullet.transform.forward = (worldTarget - tip.position).normalized;
+
+            if (Physics.Raycast(cam.position, cam.forward, out RaycastHit hit, data.range))
+            if (hit.transform.TryGetComponent<ClientPlayer>(out var player))
+            {
+               if (hit.transform.InverseTransformPoint(hit.point).y > 1.1)
+                {
+                    WeaponManager.SendPlayerHit(player.id, Data.damage, true);
+                    WeaponManager.Singleton.PlayHeadshotPlayer();
+                }
+                else
+                {
+                    WeaponManager.SendPlayerHit(player.id, Data.damage, false);
+                    WeaponManager.Singleton.PlayHitPlayer();
+                
+                }
+                PlayerUI.Singleton.StartCoroutine(PlayerUI.Singleton.HitMarker());
+            }
+        }
+        else
+        {
+            bullet.transform.forward = ((Vector3)targetPos - tip.position).normalized;
+        }
+
+        SpawnParticle();
+    }
+
+    public System.Collections.IEnumerator Reload()
+    {
+        WeaponManager.Singleton.isReloading = true;
+        transform.DOKill(true);
+        transform.DOLocalRotate(new Vector3(9999, 9999, 9999), data.reloadTime, RotateMode.Fast).SetRelative().SetEase(Ease.InOutSine);
+        yield return new WaitForSeconds(data.reloadTime);
+        ammoInClip = data.clipAmmoCount;
+        WeaponManager.Singleton.isReloading = false;
+    }
+    public void SpawnParticle()
+    {
+        var particle = Instantiate(Data.particle, tip.position, Quaternion.identity);
+        particle.transform.localScale *= data.particleSize;
+        particle.transform.GetChild(0).localScale *= data.particleSize;
+    }
+}

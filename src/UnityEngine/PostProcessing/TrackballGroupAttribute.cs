@@ -1,0 +1,7 @@
+namespace UnityEngine.PostProcessing {
+
+	/// <summary>
+	/// A marker with no data, so only its presence matters.
+	/// </summary>
+	public sealed class TrackballGroupAttribute : PropertyAttribute {}
+}
