@@ -34,12 +34,12 @@ public class BombPickup : MonoBehaviour
             // told.
             ClientPlayer.localPlayer.isBombHolder = true;
             WeaponManager.Singleton.GiveBomb();
-            Message msg = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerID.pickedUpBomb);
+            Message msg = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerId.destroyBombPickup);
             NetworkManager.Singleton.Client.Send(msg);
         }
     }
 
-    [MessageHandler((ushort)ServerToClientID.destroyBombPickup)]
+    [MessageHandler((ushort)ServerToClientId.destroyBombPickup)]
     private static void ReceiveDestroyBombPickup(Message message)
     {
         // Guards against the message arriving after the pickup is already gone.

@@ -35,7 +35,7 @@ public class ChatMessageHandler : MonoBehaviour
         chatMessageTxt.DOFade(0f, 0.2f);
     }
 
-    [MessageHandler((ushort)ServerToClientID.chatMessage)]
+    [MessageHandler((ushort)ServerToClientId.chatMessage)]
     private static void ReceiveChatMessage(Message message)
     {
         ushort id = message.GetUShort();

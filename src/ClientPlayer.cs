@@ -183,7 +183,7 @@ public class ClientPlayer : MonoBehaviour
     #region Message
 
     #region Player Spawn
-    [MessageHandler((ushort)ServerToClientID.spawnPlayer)]
+    [MessageHandler((ushort)ServerToClientId.spawnPlayer)]
     private static void ReceiveSpawnPlayer(Message _message)
     {
         // Arguments are read in order, so this read order must match the server's write order.
@@ -200,14 +200,14 @@ public class ClientPlayer : MonoBehaviour
     }
     #endregion
 
-    [MessageHandler((ushort)ServerToClientID.leaveGame)]
+    [MessageHandler((ushort)ServerToClientId.leaveGame)]
     private static void LeaveGame(Message message)
     {
         NetworkUIManager.Singleton.LeaveClicked();
     }
 
     #region Start Game / Round
-    [MessageHandler((ushort)ServerToClientID.startGame)]
+    [MessageHandler((ushort)ServerToClientId.startGame)]
     private static void ReceiveStartGame(Message message)
     {
         ushort id = message.GetUShort();
@@ -241,7 +241,7 @@ public class ClientPlayer : MonoBehaviour
         NetworkManager.timerValue = 20f;
     }
 
-    [MessageHandler((ushort)ServerToClientID.preGameState)]
+    [MessageHandler((ushort)ServerToClientId.preRoundState)]
     private static void ReceivePreRoundState(Message message)
     {
         bool inPreGame = message.GetBool();
@@ -263,7 +263,7 @@ public class ClientPlayer : MonoBehaviour
     #endregion
 
     #region Damage Related
-    [MessageHandler((ushort)ServerToClientID.playerIsHit)]
+    [MessageHandler((ushort)ServerToClientId.playerIsHit)]
     private static void ReceivePlayerHit(Message message)
     {
         ushort id = message.GetUShort();
@@ -275,7 +275,7 @@ public class ClientPlayer : MonoBehaviour
     }
     #endregion
 
-    [MessageHandler((ushort)ServerToClientID.gameMaster_voteKick)]
+    [MessageHandler((ushort)ServerToClientId.exitMatch)]
     private static void ReceiveGameOver(Message message)
     {
         NetworkUIManager.Singleton.LeaveClicked();
@@ -287,12 +287,12 @@ public class ClientPlayer : MonoBehaviour
     {
         // Dying adds 500 to the local money.
         ShopManager.Money += 500f;
-        Message message = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerID.playerIsDead);
+        Message message = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerId.playerIsDead);
         NetworkManager.Singleton.Client.Send(message);
     }
     private void SendSpawnBombPickup()
     {
-        Message message = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerID.spawnBombPickup);
+        Message message = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerId.spawnBombPickup);
         // The pickup spawns one unit in front of the player.
         message.Add(transform.position + transform.forward);
         NetworkManager.Singleton.Client.Send(message);

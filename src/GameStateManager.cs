@@ -226,7 +226,7 @@ public class GameStateManager : MonoBehaviour
 
             //Send other player spawn
             pIDtoSend = player.ID;
-            Message msg = Message.Create(MessageSendMode.reliable, (ushort)ServerToClientId.spawnPlayer);
+            Message msg = Message.Create(MessageSendMode.reliable, (ushort)ServerToClientId.startGame);
             msg.Add(pIDtoSend);
 
             if (player.isAttacker)
@@ -373,7 +373,7 @@ public class GameStateManager : MonoBehaviour
         VisualMessageManager.SendNetworkVisualMessageAll("The Bomb has been planted.", 2f);
     }
 
-    [MessageHandler((ushort)ClientToServerId.roundOver)]
+    [MessageHandler((ushort)ClientToServerId.defuseBomb)]
     private static void ReceiveRoundOver(ushort fromClientID, Message message)
     {
         int winningTeam = message.GetInt();

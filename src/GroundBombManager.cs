@@ -51,7 +51,7 @@ public class GroundBombManager : MonoBehaviour
     /// <summary>
     /// Relies on a bomb having been planted, since it calls Explode on Singleton.
     /// </summary>
-    [MessageHandler((ushort)ClientToServerId.receiveExplodeBomb)]
+    [MessageHandler((ushort)ServerToClientId.bombExploded)]
 	private static void ReceiveExplodeBomb(Message message) {
 		Singleton.Explode();
 	}

@@ -33,7 +33,7 @@ public class LobbyMenu : MonoBehaviour
         }
 
         // The start button shows only to the server host while the game is still in the lobby.
-        if(ClientPlayer.localPlayer.isServerHost && GameStateManager.currentState == GameState.lobby) {
+        if(ClientPlayer.localPlayer.isServerHost && GameStateManager.currentState == GameState.NotStarted) {
             startGameBtn.gameObject.SetActive(true);
         }
         else {

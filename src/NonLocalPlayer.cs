@@ -84,7 +84,7 @@ public class NonLocalPlayer : MonoBehaviour
     #region Message Handlers
 
     #region Player Movement
-    [MessageHandler((ushort)ServerToClientID.playerMovement)]
+    [MessageHandler((ushort)ServerToClientId.playerMovement)]
     private static void ReceivePlayerPosition(Message message)
     {
         ushort id = message.GetUShort();
@@ -103,7 +103,7 @@ public class NonLocalPlayer : MonoBehaviour
         }
     }
 
-    [MessageHandler((ushort)ServerToClientID.playerAnim)]
+    [MessageHandler((ushort)ServerToClientId.playerAnim)]
     private static void ReceivePlayerAnim(Message message)
     {
         ushort id = message.GetUShort();
@@ -119,7 +119,7 @@ public class NonLocalPlayer : MonoBehaviour
         }
     }
 
-    [MessageHandler((ushort)ServerToClientID.playerJumpAnim)]
+    [MessageHandler((ushort)ServerToClientId.playerJumpAnim)]
     private static void ReceivePlayerJumpAnim(Message message)
     {
         ushort id = message.GetUShort();

@@ -126,7 +126,7 @@ public class PlayerController : MonoBehaviour
         // death call.
         if (transform.position.y < -6 && !clientPlayer.isDead && clientPlayer.roundState == RoundState.InGame)
         {
-            clientPlayer.DealDamage(clientPlayer.health);
+            clientPlayer.DealDamage(clientPlayer.health, false);
             clientPlayer.PlayHitSound();
         }
     }

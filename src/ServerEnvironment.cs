@@ -23,7 +23,7 @@ public class ServerEnvironment : MonoBehaviour
         Singleton = this;
     }
 
-    [MessageHandler((ushort)ClientToServerId.bombPlanted)]
+    [MessageHandler((ushort)ServerToClientId.bombPlanted)]
 	private static void ReceiveBombPlanted(Message message) {
 		Vector3 plantPos = message.GetVector3();
         // The bomb spawns 1.5 units below the sent position; a plant at y = 2 lands at y = 0.5. It
@@ -33,7 +33,7 @@ public class ServerEnvironment : MonoBehaviour
         NetworkManager.timerValue = 40;
 	}
 
-    [MessageHandler((ushort)ClientToServerId.spawnBombPickup)]
+    [MessageHandler((ushort)ServerToClientId.spawnBombPickup)]
 	private static void ReceiveSpawnBombPickup(Message message) {
         Vector3 location = message.GetVector3();
         // Spawned at the exact sent position, with no offset, under the same parent as the planted

@@ -91,7 +91,7 @@ public class ShopManager : MonoBehaviour
     /// <summary>
     /// Adds the received int to Money, so the sent amount is a delta, not a new total.
     /// </summary>
-    [MessageHandler((ushort)ClientToServerId.receiveMoney)]
+    [MessageHandler((ushort)ServerToClientId.newMoneyValue)]
     static void ReceiveMoney(Message message) {
         ShopManager.Money += message.GetInt();
     }

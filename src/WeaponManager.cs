@@ -259,6 +259,13 @@ public partial class WeaponManager : MonoBehaviour
         }
     }
 
+    public void SendShot()
+    {
+        Message message = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerId.sendShot);
+        message.Add(Cam.position + Cam.forward * 1000);
+        NetworkManager.Singleton.Client.Send(message);
+    }
+
     public static void SendPlayerHit(ushort playerHitId, float damage, bool headShot)
     {
         Message message = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerId.sendPlayerHit);

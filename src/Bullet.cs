@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ad : MonoBehaviour
+public class Bullet : MonoBehaviour
 {
     public ushort playerShotID;
     public WeaponData grenadeData;
