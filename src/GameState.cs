@@ -1,0 +1,7 @@
+public enum GameState
+{
+    NotStarted,
+    PreRound,
+    InRound,
+    PostRound
+}

@@ -1,0 +1,41 @@
+public enum ClientToServerId : ushort
+{
+    playerInfo = 1,
+    playerOffset,
+    playerWalkAnim,
+    playerJumpAnim,
+    chat,
+    sendSwitchWeapon,
+    sendShot,
+    sendPlayerHit,
+    playerIsDead,
+    startNewGame,
+    bombPlanted,
+    spawnBombPickup,
+    destroyBombPickup,
+    defuseBomb,
+}
+
+public enum ServerToClientId : ushort
+{
+    spawnPlayer = 1,
+    startGame,
+    preRoundState,
+    roundOver,
+    bombPlanted,
+    spawnBombPickup,
+    destroyBombPickup,
+    bombExploded,
+    newMoneyValue,
+    exitMatch,
+    leaveGame,
+    profilePic,
+    visualMessage,
+    playerMovement,
+    playerAnim,
+    playerJumpAnim,
+    chatMessage,
+    sendWeaponSwitch,
+    sendPlayerShot,
+    playerIsHit,
+}

@@ -1,0 +1,5 @@
+public enum RoundState
+{
+    PreRound,
+    InGame
+}
