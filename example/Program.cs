@@ -19,6 +19,9 @@ public static class Program
 {
     const float FrameTime = 1f / 60f;
 
+    static readonly Stopwatch clock = Stopwatch.StartNew();
+    static double nextFrame;
+
     public static void Main()
     {
         Scene.Build();
@@ -32,56 +35,63 @@ public static class Program
             lines.CompleteAdding();
         }) { IsBackground = true }.Start();
 
-        Stopwatch clock = Stopwatch.StartNew();
-        double frameStart = 0, busyUntil = 0;
-        KeyCode? pressed = null;
-        while (true)
+        // Frames go on while no line is typed; input ends at quit or at its end.
+        while (!lines.IsCompleted)
         {
-            double now = clock.Elapsed.TotalSeconds;
-            if (now >= busyUntil && pressed == null)
-            {
-                if (lines.TryTake(out string line))
-                {
-                    Console.WriteLine("> " + line);
-                    string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-                    if (words.Length == 0)
-                        continue;
-                    if (words[0] == "quit")
-                        break;
-                    if (words[0] == "wait")
-                        busyUntil = now + Number(words[1]);
-                    else if (words[0] == "press")
-                        Input.SetKey((KeyCode)(pressed = Key(words[1])), true);
-                    else
-                        Run(words);
-                }
-                else if (lines.IsCompleted)
-                    break;
-            }
-            else if (pressed != null)
-            {
-                Input.SetKey(pressed.Value, false);
-                pressed = null;
-            }
-
-            EngineLoop.Frame(FrameTime);
-            frameStart += FrameTime;
-            double sleep = frameStart - clock.Elapsed.TotalSeconds;
-            if (sleep > 0)
-                Thread.Sleep(TimeSpan.FromSeconds(sleep));
-            else
-                frameStart = clock.Elapsed.TotalSeconds;
+            if (!lines.TryTake(out string line))
+                Frame();
+            else if (!Play(line))
+                break;
         }
     }
 
-    static void Run(string[] words)
+    /// <summary>
+    /// One frame of the player loop, kept to real time.
+    /// </summary>
+    public static void Frame()
     {
-        string argument = words.Length > 1 ? words[1] : "";
-        string rest = words.Length > 2 ? words[2] : "";
-        switch (words[0])
+        EngineLoop.Frame(FrameTime);
+        nextFrame = Math.Max(nextFrame + FrameTime, clock.Elapsed.TotalSeconds - FrameTime);
+        double sleep = nextFrame - clock.Elapsed.TotalSeconds;
+        if (sleep > 0)
+            Thread.Sleep(TimeSpan.FromSeconds(sleep));
+    }
+
+    /// <summary>
+    /// Carries out one typed line; false at quit.
+    /// </summary>
+    public static bool Play(string line)
+    {
+        Console.WriteLine("> " + line);
+        string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        try
         {
-            case "hold": Input.SetKey(Key(argument), true); break;
-            case "release": Input.SetKey(Key(argument), false); break;
+            Run(words, words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : "");
+        }
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+        {
+            Console.WriteLine("can't do that: " + e.Message);
+        }
+        return words.Length == 0 || words[0] != "quit";
+    }
+
+    static void Run(string[] words, string argument, string rest)
+    {
+        switch (words.Length > 0 ? words[0] : "")
+        {
+            case "":
+            case "quit": break;
+            case "wait":
+                for (double end = clock.Elapsed.TotalSeconds + Number(argument); clock.Elapsed.TotalSeconds < end;)
+                    Frame();
+                break;
+            case "press":
+                Input.SetKey(argument, true);
+                Frame();
+                Input.SetKey(argument, false);
+                break;
+            case "hold": Input.SetKey(argument, true); break;
+            case "release": Input.SetKey(argument, false); break;
             case "mouse": Input.SetMouse(Number(argument), Number(rest)); break;
             case "type":
                 TMP_InputField field = Find<TMP_InputField>(argument);
@@ -106,16 +116,6 @@ public static class Program
     }
 
     static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
-
-    /// <summary>
-    /// A key by its KeyCode name or, like Input.GetKey("1"), by its character.
-    /// </summary>
-    static KeyCode Key(string name)
-    {
-        if (name.Length == 1 && char.IsDigit(name[0]))
-            name = "Alpha" + name;
-        return Enum.Parse<KeyCode>(name, true);
-    }
 
     static T Find<T>(string name) where T : Component
     {

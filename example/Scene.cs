@@ -18,7 +18,7 @@ public static class Scene
 {
     public const int GroundLayer = 6, PlayerLayer = 7, BombLayer = 8;
 
-    static Transform prefabs;
+    public static Transform Prefabs { get; private set; }
     static WeaponData[] weaponData;
 
     /// <summary>
@@ -27,8 +27,8 @@ public static class Scene
     /// </summary>
     public static GameObject Build()
     {
-        prefabs = Obj("Prefabs").transform;
-        prefabs.gameObject.SetActive(false);
+        Prefabs = Obj("Prefabs").transform;
+        Prefabs.gameObject.SetActive(false);
 
         GameObject scene = Obj("Scene");
         scene.SetActive(false);
@@ -401,7 +401,7 @@ public static class Scene
         return obj;
     }
 
-    static GameObject Prefab(string name) => Obj(name, prefabs);
+    static GameObject Prefab(string name) => Obj(name, Prefabs);
 
     /// <summary>
     /// A particle effect prefab: the scripts scale it and its first child.

@@ -1,0 +1,128 @@
+using System.Linq;
+using RiptideNetworking;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+public class NetworkTests : Play
+{
+    const ushort ProbeId = 60000;
+    static (Vector3, Quaternion, CSteamID)? probe;
+
+    [MessageHandler(ProbeId)]
+    static void ReceiveProbe(ushort fromClientId, Message message)
+    {
+        probe = (message.GetVector3(), message.GetQuaternion(), message.GetCSteamID());
+    }
+
+    [Fact]
+    public void VectorsQuaternionsAndSteamIdsArriveIntact()
+    {
+        Server server = new Server();
+        Client client = new Client();
+        server.Start(7778, 2);
+        client.Connect("127.0.0.1:7778");
+        Until(() => { server.Tick(); client.Tick(); return client.IsConnected; });
+
+        Message message = Message.Create(MessageSendMode.reliable, ProbeId);
+        message.Add(new Vector3(1.5f, -2, 3e6f)).Add(new Quaternion(0.1f, 0.2f, 0.3f, 0.9f));
+        message.Add(76561198202363825UL);
+        client.Send(message);
+        Until(() => { server.Tick(); return probe != null; });
+        client.Disconnect();
+        server.Stop();
+
+        Assert.Equal((new Vector3(1.5f, -2, 3e6f), new Quaternion(0.1f, 0.2f, 0.3f, 0.9f), new CSteamID(76561198202363825)), probe);
+    }
+
+    [Fact]
+    public void JoiningSpawnsBothPlayersOnTeamsWithTheSameVersion()
+    {
+        Host();
+        using Joiner bob = new Joiner("Bob");
+        Until(() => ClientPlayer.List.Count == 2);
+        bob.Send("screen");
+        Until(() => bob.Output.Contains("player [LOCAL] Player 2 (Bob)"));
+
+        ClientPlayer alice = ClientPlayer.localPlayer, joined = ClientPlayer.List[2];
+        Assert.Equal((1, 2), (alice.Team, joined.Team));
+        Assert.Equal("Bob", joined.nonLocalPlayer.usernameField.text);
+        Assert.Contains("player [NON LOCAL] Player 1 (Alice) at", bob.Output);
+        Assert.DoesNotContain("VersionWarning", Program.Screenshot() + bob.Output);
+        // No Steam here: both team pictures show the default one.
+        Assert.Equal(PlayerUI.Singleton.defaultPFP, PlayerUI.Singleton.team2PFP[0].sprite);
+    }
+
+    [Fact]
+    public void AChatReachesTheOtherPlayer()
+    {
+        Host();
+        using Joiner bob = new Joiner("Bob");
+        Until(() => ClientPlayer.List.Count == 2);
+        bob.Send("press Return");
+        bob.Send("type Chat hello there");
+        bob.Send("press Return");
+
+        Until(() => Program.Screenshot().Contains("text   ChatBubbleText: hello there"));
+    }
+
+    [Fact]
+    public void StartNeedsTwoPlayers()
+    {
+        Host();
+        Program.Play("press Escape");
+        Program.Play("click Start");
+
+        Assert.Contains("VisualMessage: Need 2 players to start a game...", Program.Screenshot());
+        Assert.Equal(GameState.NotStarted, GameStateManager.currentState);
+    }
+
+    /// <summary>
+    /// The host shoots the joiner in the head once the round is on: the joiner dies, its team is
+    /// dead, and the round ends with the winners' money and score.
+    /// </summary>
+    [Fact]
+    public void AHitTakesHealthAndADeathEndsTheRound()
+    {
+        Host();
+        using Joiner bob = new Joiner("Bob");
+        Until(() => ClientPlayer.List.Count == 2);
+        Program.Play("press Escape");
+        Program.Play("click Start");
+        Frames(4.5f + CONSTANTS.preRoundTime);
+        ClientPlayer target = ClientPlayer.List[2];
+        Until(() => ClientPlayer.localPlayer.roundState == RoundState.InGame && target.transform.position.y < 0.1f);
+        float money = ShopManager.Money;
+
+        Transform rig = ClientPlayer.localPlayer.controller.cam;
+        rig.forward = Vector3.Scale(target.transform.position - rig.position, new Vector3(1, 0, 1));
+        Program.Play("hold Mouse0");
+        Until(() => target.health < 100);
+        Program.Play("release Mouse0");
+        Assert.True(target.isDead);
+        Until(() => ShopManager.Money == money + 2000);
+        Frames(CONSTANTS.postRoundTime + 0.5f);
+        Until(() => PlayerUI.Singleton.team1Score.text == "1");
+
+        Assert.Equal("0", PlayerUI.Singleton.team2Score.text);
+    }
+
+    [Fact]
+    public void LeavingClearsThePlayers()
+    {
+        Host();
+        using Joiner bob = new Joiner("Bob");
+        Until(() => ClientPlayer.List.Count == 2);
+        Program.Play("press Escape");
+        Program.Play("click Leave");
+        Frames(0.1f);
+
+        Assert.Empty(ClientPlayer.List);
+        Assert.Empty(ServerPlayer.List);
+        Assert.Contains("button Host", Program.Screenshot());
+        bob.Send("wait 0.5");
+        bob.Send("screen");
+        Until(() => bob.Output.Contains("button Host"));
+        Assert.Contains("Player Count: 0", bob.Output.Split("--- screen").Last());
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Plays the example's scene as the program does: this process is the host; a second player is
+/// the example program itself in another process, fed typed lines.
+/// </summary>
+public class Play : IDisposable
+{
+    public Play() => Scene.Build();
+
+    public void Dispose()
+    {
+        NetworkUIManager.Singleton.LeaveClicked();
+        EngineLoop.Reset();
+    }
+
+    public static void Host(string name = "Alice")
+    {
+        Program.Play("type Name " + name);
+        Program.Play("click Host");
+        Until(() => ClientPlayer.localPlayer != null);
+        Frames(0.1f);
+    }
+
+    /// <summary>
+    /// Runs real-time frames until the condition holds.
+    /// </summary>
+    public static void Until(Func<bool> condition, float seconds = 15)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
+            Program.Frame();
+        }
+    }
+
+    /// <summary>
+    /// Runs game time as fast as the machine goes.
+    /// </summary>
+    public static void Frames(float seconds)
+    {
+        for (float t = 0; t < seconds; t += 1 / 60f)
+            EngineLoop.Frame(1 / 60f);
+    }
+
+    /// <summary>
+    /// A player who joins from another process by this machine's address.
+    /// </summary>
+    public sealed class Joiner : IDisposable
+    {
+        readonly Process process;
+        readonly StringBuilder output = new StringBuilder();
+
+        public Joiner(string name)
+        {
+            process = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            });
+            process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            Send("type Name " + name);
+            Send("type Address 127.0.0.1");
+            Send("click Join");
+        }
+
+        public string Output { get { lock (output) return output.ToString(); } }
+
+        public void Send(string line) => process.StandardInput.WriteLine(line);
+
+        public void Dispose()
+        {
+            Send("quit");
+            if (!process.WaitForExit(5000))
+                process.Kill();
+        }
+    }
+}
