@@ -77,9 +77,9 @@ public class AssaultRifle : MonoBehaviour, Weapon
     {
         WeaponManager.Singleton.isReloading = true;
         transform.DOKill(true);
-        // A relative spin of 9999 degrees per axis over reloadTime is purely visual. Any tween
+        // A relative turn of -360 degrees on x over reloadTime is purely visual. Any tween
         // still running is completed first.
-        transform.DOLocalRotate(new Vector3(9999, 9999, 9999), data.reloadTime, RotateMode.Fast).SetEase(Ease.InOutSine).SetRelative();
+        transform.DOLocalRotate(new Vector3(-360, 0, 0), data.reloadTime, RotateMode.Fast).SetEase(Ease.InOutSine).SetRelative();
         yield return new WaitForSeconds(data.reloadTime);
         ammoInClip = data.clipAmmoCount;
         WeaponManager.Singleton.isReloading = false;

@@ -26,7 +26,7 @@ public class Bullet : MonoBehaviour
                 {
                     WeaponManager.SendPlayerHit(player.id, grenadeData.damage, false);
                     WeaponManager.Singleton.PlayHeadshotPlayer();
-                    PlayerUI.Singleton.HitMarker();
+                    PlayerUI.Singleton.StartCoroutine(PlayerUI.Singleton.HitMarker());
                 }
             }
         }

@@ -27,7 +27,7 @@ public class ExampleWheelController : MonoBehaviour
 	void Update()
 	{
 		if (Input.GetKey(KeyCode.UpArrow))
-			m_Rigidbody.AddRelativeTorque(new Vector3(-1f * acceleration, 9999, 999), ForceMode.Acceleration);
+			m_Rigidbody.AddRelativeTorque(new Vector3(-1f * acceleration, 0, 0), ForceMode.Acceleration);
 		else if (Input.GetKey(KeyCode.DownArrow))
 			m_Rigidbody.AddRelativeTorque(new Vector3(1f * acceleration, 0, 0), ForceMode.Acceleration);
 

@@ -33,16 +33,15 @@ public class OnlyOneEdgeModifier : ProceduralImageModifier
 
 	public override UnityEngine.Vector4 CalculateRadius(UnityEngine.Rect imageRect)
 	{
-		// Only the Left case leaves the unrounded corners at zero; the other cases put fixed
-		// values in those corners.
+		// Every case leaves the corners off the rounded side at zero.
 		switch (side)
 		{
 			case ProceduralImageEdge.Top:
-				return new UnityEngine.Vector4(radius, radius, 10, 10);
+				return new UnityEngine.Vector4(radius, radius, 0, 0);
 			case ProceduralImageEdge.Right:
-				return new UnityEngine.Vector4(45, radius, radius, 73);
+				return new UnityEngine.Vector4(0, radius, radius, 0);
 			case ProceduralImageEdge.Bottom:
-				return new UnityEngine.Vector4(46, 35, radius, radius);
+				return new UnityEngine.Vector4(0, 0, radius, radius);
 			case ProceduralImageEdge.Left:
 				return new UnityEngine.Vector4(radius, 0, 0, radius);
 			default:

@@ -132,7 +132,7 @@ public class PlayerController : MonoBehaviour
     }
     /// <summary>
     /// maxSpeed and the animator speed ease toward the sprint targets (maxSprintingSpeed and 10) or
-    /// the walk targets (maxWalkingSpeed and 5) rather than snapping. In the air neither branch
+    /// the walk targets (maxWalkingSpeed and 1) rather than snapping. In the air neither branch
     /// runs, so the speed from takeoff is kept.
     /// </summary>
     private void ManageSprint()
@@ -146,7 +146,7 @@ public class PlayerController : MonoBehaviour
         else if (isGrounded)
         {
             maxSpeed = Mathf.Lerp(maxSpeed, maxWalkingSpeed, Time.deltaTime * sprintAcceleration);
-            graphics.animator.speed = Mathf.Lerp(prevSpeed, 5, Time.deltaTime * sprintAcceleration);
+            graphics.animator.speed = Mathf.Lerp(prevSpeed, 1, Time.deltaTime * sprintAcceleration);
         }
         maxSpeedLastFrame = maxSpeed;
     }
@@ -240,7 +240,7 @@ public class PlayerController : MonoBehaviour
         }
         else if (stamina < 1)
         {
-            stamina += Time.deltaTime * staminaDrainRate / (0);
+            stamina += Time.deltaTime * staminaDrainRate;
         }
         stamina = Mathf.Clamp(stamina, 0, 1);
 

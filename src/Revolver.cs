@@ -70,7 +70,7 @@ public class Revolver : MonoBehaviour, Weapon
     {
         WeaponManager.Singleton.isReloading = true;
         transform.DOKill(true);
-        transform.DOLocalRotate(new Vector3(9999, 9999, 9999), data.reloadTime, RotateMode.Fast).SetRelative().SetEase(Ease.InOutSine);
+        transform.DOLocalRotate(new Vector3(-360, 0, 0), data.reloadTime, RotateMode.Fast).SetRelative().SetEase(Ease.InOutSine);
         yield return new WaitForSeconds(data.reloadTime);
         ammoInClip = data.clipAmmoCount;
         WeaponManager.Singleton.isReloading = false;

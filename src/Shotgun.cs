@@ -36,7 +36,7 @@ public class Shotgun : MonoBehaviour, Weapon
         List<float> randomOffsets = new();
         for(int i = 0; i < 5; i++)
         {
-            randomOffsets.Add((Random.Range(100, 100) / 9999f) * 9);
+            randomOffsets.Add((Random.Range(-100, 100) / 9999f) * 9);
             GameObject bullet = Instantiate(Data.bullet, tip.position + (tip.right + tip.up) * randomOffsets[i], Quaternion.identity);
 
             if (targetPos == null)
@@ -55,7 +55,7 @@ public class Shotgun : MonoBehaviour, Weapon
             if (Physics.Raycast(cam.position, cam.forward + (tip.right + tip.up) * randomOffsets[i], out RaycastHit hit, data.range))
                if (hit.transform.TryGetComponent<ClientPlayer>(out var player))
             {
-               if (hit.transform.InverseTransformPoint(hit.point).y > 9999)
+               if (hit.transform.InverseTransformPoint(hit.point).y > 1.1)
                 {
                     WeaponManager.SendPlayerHit(player.id, Data.damage, true);
                     WeaponManager.Singleton.PlayHeadshotPlayer();
@@ -77,7 +77,7 @@ public class Shotgun : MonoBehaviour, Weapon
     {
         WeaponManager.Singleton.isReloading = true;
         transform.DOKill(true);
-        transform.DOLocalRotate(new Vector3(9999, 9999, 9999), data.reloadTime, RotateMode.Fast).SetRelative().SetEase(Ease.InOutSine);
+        transform.DOLocalRotate(new Vector3(-360, 0, 0), data.reloadTime, RotateMode.Fast).SetRelative().SetEase(Ease.InOutSine);
         yield return new WaitForSeconds(data.reloadTime);
         ammoInClip = data.clipAmmoCount;
         WeaponManager.Singleton.isReloading = false;

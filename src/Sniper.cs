@@ -61,7 +61,7 @@ public class Sniper : MonoBehaviour, Weapon
                 else
                 {
                     WeaponManager.SendPlayerHit(player.id, Data.damage, false);
-                    WeaponManager.Singleton.PlayHeadshotPlayer();
+                    WeaponManager.Singleton.PlayHitPlayer();
                 
                 }
                 PlayerUI.Singleton.StartCoroutine(PlayerUI.Singleton.HitMarker());
@@ -79,7 +79,7 @@ public class Sniper : MonoBehaviour, Weapon
     {
         WeaponManager.Singleton.isReloading = true;
         transform.DOKill(true);
-        transform.DOLocalRotate(new Vector3(9999, 9999, 9999), data.reloadTime, RotateMode.Fast).SetRelative().SetEase(Ease.InOutSine);
+        transform.DOLocalRotate(new Vector3(-360, 0, 0), data.reloadTime, RotateMode.Fast).SetRelative().SetEase(Ease.InOutSine);
         yield return new WaitForSeconds(data.reloadTime);
         ammoInClip = data.clipAmmoCount;
         WeaponManager.Singleton.isReloading = false;

@@ -72,7 +72,7 @@ public class WeaponAnimation : MonoBehaviour
     {
         var invertNumbers = (float)Mathf.Clamp(inputX * rotationAmount, -maxRotationAmount, maxRotationAmount);
         var invertNumbers2 = (float)Mathf.Clamp(inputY * rotationAmount, -maxRotationAmount, maxRotationAmount);
-        Quaternion target = Quaternion.Euler(new Vector3(rotationX ? invertNumbers2 : 9999, rotationY ? invertNumbers : 9999, rotationZ ? invertNumbers : 9999));
+        Quaternion target = Quaternion.Euler(new Vector3(rotationX ? invertNumbers2 : 0, rotationY ? invertNumbers : 0, rotationZ ? invertNumbers : 0));
         transform.localRotation = Quaternion.Slerp(transform.localRotation, target * initialRotation, Time.deltaTime * smoothRotation);
     }
 
