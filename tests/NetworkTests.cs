@@ -53,6 +53,22 @@ public class NetworkTests : Play
         Assert.Equal(PlayerUI.Singleton.defaultPFP, PlayerUI.Singleton.team2PFP[0].sprite);
     }
 
+    [Theory]
+    [InlineData("1.10.0", "You must update your game.")]
+    [InlineData("0.9.9", "The server must update their game.")]
+    public void ADifferentServerVersionWarnsAndLeaves(string serverVersion, string advice)
+    {
+        Host();
+        VersionManager.Singleton.CheckVersion(serverVersion);
+        Frames(0.1f);
+
+        string screen = Program.Screenshot();
+        Assert.Contains("VersionWarningText: Your Version: 1.0.0.\n Server Version: " + serverVersion + ". \n" + advice, screen);
+        Assert.Contains("button Host", screen);
+        Program.Play("click Dismiss");
+        Assert.DoesNotContain("VersionWarningText", Program.Screenshot());
+    }
+
     [Fact]
     public void AChatReachesTheOtherPlayer()
     {
@@ -94,8 +110,7 @@ public class NetworkTests : Play
         Until(() => ClientPlayer.localPlayer.roundState == RoundState.InGame && target.transform.position.y < 0.1f);
         float money = ShopManager.Money;
 
-        Transform rig = ClientPlayer.localPlayer.controller.cam;
-        rig.forward = Vector3.Scale(target.transform.position - rig.position, new Vector3(1, 0, 1));
+        Aim(target.transform.position);
         Program.Play("hold Mouse0");
         Until(() => target.health < 100);
         Program.Play("release Mouse0");

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using Steamworks;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +12,11 @@ using Xunit;
 /// </summary>
 public class Play : IDisposable
 {
-    public Play() => Scene.Build();
+    public Play()
+    {
+        PlayerPrefs.DeleteAll();
+        Scene.Build();
+    }
 
     public void Dispose()
     {
@@ -25,6 +30,27 @@ public class Play : IDisposable
         Program.Play("click Host");
         Until(() => ClientPlayer.localPlayer != null);
         Frames(0.1f);
+    }
+
+    /// <summary>
+    /// The host's copy of a second player, spawned as the spawnPlayer message spawns it, standing
+    /// at the given place.
+    /// </summary>
+    public static ClientPlayer Other(Vector3 at)
+    {
+        ClientPlayer.Spawn(2, "Bob", at, 2, Application.version, CSteamID.Nil, false);
+        ClientPlayer other = ClientPlayer.List[2];
+        other.transform.position = other.nonLocalPlayer.nextPosition = at;
+        return other;
+    }
+
+    /// <summary>
+    /// Turns the local player's view level toward a point.
+    /// </summary>
+    public static void Aim(Vector3 at)
+    {
+        Transform rig = ClientPlayer.localPlayer.controller.cam;
+        rig.forward = Vector3.Scale(at - rig.position, new Vector3(1, 0, 1));
     }
 
     /// <summary>

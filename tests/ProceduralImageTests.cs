@@ -42,6 +42,19 @@ public class ProceduralImageTests : System.IDisposable
         Assert.Equal(new Vector4(1, 2, 3, 40), free.Info.radius);
     }
 
+    [Theory]
+    [InlineData(OnlyOneEdgeModifier.ProceduralImageEdge.Top, 5, 5, 0, 0)]
+    [InlineData(OnlyOneEdgeModifier.ProceduralImageEdge.Right, 0, 5, 5, 0)]
+    [InlineData(OnlyOneEdgeModifier.ProceduralImageEdge.Bottom, 0, 0, 5, 5)]
+    [InlineData(OnlyOneEdgeModifier.ProceduralImageEdge.Left, 5, 0, 0, 5)]
+    public void OneEdgeRoundsOnlyItsSide(OnlyOneEdgeModifier.ProceduralImageEdge side, float x, float y, float z, float w)
+    {
+        (ProceduralImage image, OnlyOneEdgeModifier modifier) = Image<OnlyOneEdgeModifier>(200, 50);
+        modifier.Side = side;
+        modifier.Radius = 5;
+        Assert.Equal(new Vector4(x, y, z, w), image.Info.radius);
+    }
+
     [Fact]
     public void AnImageWithNoSpriteTakesTheEmptySprite()
     {

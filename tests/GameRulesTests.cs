@@ -1,0 +1,159 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules of play that rest on the engine: falling, the shop, hits, weapons and movement.
+/// </summary>
+public class GameRulesTests : Play
+{
+    static ClientPlayer Me => ClientPlayer.localPlayer;
+
+    static bool Level(Quaternion rotation) =>
+        Vector3.Dot(rotation * Vector3.forward, Vector3.forward) > 0.9999f && Vector3.Dot(rotation * Vector3.up, Vector3.up) > 0.9999f;
+
+    static void InRound()
+    {
+        Host();
+        // Past the slowest gun's time between shots, counted from the start.
+        Frames(2);
+        Me.roundState = RoundState.InGame;
+    }
+
+    [Theory]
+    [InlineData(RoundState.InGame, true)]
+    [InlineData(RoundState.PreRound, false)]
+    public void FallingBelowMinusSixKillsOnlyInARound(RoundState state, bool dies)
+    {
+        Host();
+        Me.roundState = state;
+        Me.transform.position = new Vector3(0, -10, 0);
+        Frames(0.2f);
+
+        Assert.Equal(dies, Me.isDead);
+    }
+
+    [Theory]
+    [InlineData(RoundState.PreRound, "button BuySniper\n")]
+    [InlineData(RoundState.InGame, "button BuySniper (faded)\n")]
+    public void TheShopFadesInOnlyInThePreRound(RoundState state, string shown)
+    {
+        Host();
+        Me.roundState = state;
+        Frames(1);
+
+        Assert.Contains(shown, Program.Screenshot());
+    }
+
+    /// <summary>
+    /// The camera sits 1.6 above the feet: a target standing level is hit in the head, one
+    /// standing 0.6 higher in the body.
+    /// </summary>
+    [Theory]
+    [InlineData(null, 0f, -600f, "Headshot")]
+    [InlineData(null, 0.6f, 65f, "HitMarker")]
+    [InlineData("BuySniper", 0.6f, 0f, "HitMarker")]
+    public void AHeadshotIsAHitAboveOnePointOneAndSoundsLikeOne(string buy, float height, float health, string sound)
+    {
+        InRound();
+        if (buy != null)
+        {
+            Me.roundState = RoundState.PreRound;
+            Program.Play("click " + buy);
+            Program.Play("press 2");
+            Me.roundState = RoundState.InGame;
+        }
+        ClientPlayer target = Other(new Vector3(0, height, 5));
+        Aim(target.transform.position);
+        Program.Play("press Mouse0");
+        Until(() => target.health < 100);
+
+        Assert.Equal(health, target.health);
+        Assert.Equal(sound, Me.GetComponent<AudioSource>().lastClip.name);
+    }
+
+    [Fact]
+    public void TheShotgunHitsTheHeadAndSpreadsItsPellets()
+    {
+        InRound();
+        Me.roundState = RoundState.PreRound;
+        Program.Play("click BuyShotgun");
+        Program.Play("press 2");
+        Me.roundState = RoundState.InGame;
+        ClientPlayer target = Other(new Vector3(0, 0, 2));
+        Aim(target.transform.position);
+        Program.Play("press Mouse0");
+
+        Assert.Equal(5, Object.FindObjectsOfType<Shell>().Select(shell => shell.transform.position).Distinct().Count());
+        Until(() => target.health < 100);
+        Assert.True(target.isDead);
+    }
+
+    [Fact]
+    public void AGrenadeNearAPlayerHitsItAndShowsTheHitMarker()
+    {
+        InRound();
+        Me.roundState = RoundState.PreRound;
+        Program.Play("click BuyGrenadeLauncher");
+        Program.Play("press 2");
+        Me.roundState = RoundState.InGame;
+        ClientPlayer target = Other(new Vector3(0, 0, 15));
+        Aim(target.transform.position);
+        Program.Play("press Mouse0");
+        Until(() => PlayerUI.Singleton.hitmarker.gameObject.activeSelf, 2);
+
+        Until(() => target.health == 40);
+    }
+
+    [Fact]
+    public void AReloadTurnEndsUpright()
+    {
+        Host();
+        Transform revolver = WeaponManager.Singleton.weapons[(int)WeaponType.Revolver].Mesh.transform;
+        Program.Play("press R");
+        Frames(2);
+
+        Assert.False(WeaponManager.Singleton.isReloading);
+        Assert.True(Level(revolver.localRotation));
+    }
+
+    [Fact]
+    public void SwayLeavesTheAxesThatAreOffLevel()
+    {
+        Host();
+        WeaponAnimation sway = GameObject.Find("WeaponSway").GetComponent<WeaponAnimation>();
+        sway.rotationX = sway.rotationY = sway.rotationZ = false;
+        Program.Play("mouse 3 3");
+        Frames(0.5f);
+
+        Assert.True(Level(sway.transform.localRotation));
+    }
+
+    [Fact]
+    public void WalkingEasesTheAnimatorToOneAndStaminaComesBackGradually()
+    {
+        InRound();
+        PlayerGraphics graphics = Me.GetComponent<PlayerGraphics>();
+        Program.Play("hold W");
+        Frames(3);
+        Assert.True(graphics.animator.speed < 1.1f);
+
+        Program.Play("hold LeftShift");
+        Frames(1);
+        float tired = Me.controller.stamina;
+        Program.Play("release LeftShift");
+        Frames(0.1f);
+        Assert.True(tired < 1 && Me.controller.stamina > tired && Me.controller.stamina < tired + 0.1f);
+    }
+
+    [Fact]
+    public void TheWheelSpinsOnlyAboutItsAxle()
+    {
+        Program.Play("hold UpArrow");
+        Frames(0.5f);
+
+        Vector3 spin = GameObject.Find("Wheel").GetComponent<Rigidbody>().angularVelocity;
+        Assert.True(spin.x < 0);
+        Assert.Equal((0f, 0f), (spin.y, spin.z));
+    }
+}
