@@ -17,8 +17,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public static class Program
 {
-    const float FrameTime = 1f / 60f;
-
     static readonly Stopwatch clock = Stopwatch.StartNew();
     static double nextFrame;
 
@@ -46,12 +44,13 @@ public static class Program
     }
 
     /// <summary>
-    /// One frame of the player loop, kept to real time.
+    /// One frame of the player loop, kept to real time at the game's target frame rate.
     /// </summary>
     public static void Frame()
     {
-        EngineLoop.Frame(FrameTime);
-        nextFrame = Math.Max(nextFrame + FrameTime, clock.Elapsed.TotalSeconds - FrameTime);
+        float frameTime = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
+        EngineLoop.Frame(frameTime);
+        nextFrame = Math.Max(nextFrame + frameTime, clock.Elapsed.TotalSeconds - frameTime);
         double sleep = nextFrame - clock.Elapsed.TotalSeconds;
         if (sleep > 0)
             Thread.Sleep(TimeSpan.FromSeconds(sleep));

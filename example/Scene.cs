@@ -354,7 +354,7 @@ public static class Scene
                 Weapon(WeaponType.Sniper, 4750, 100, 1, 5, 500, 3, 3, shell, flash),
                 Weapon(WeaponType.Shotgun, 1800, 15, 1.2f, 8, 30, 2, 2.5f, shell, flash),
                 Weapon(WeaponType.GrenadeLauncher, 3000, 60, 0.8f, 3, 100, 2, 3, null, flash),
-                Weapon(WeaponType.Bomb, 0, 0, 50, 10000, 0, 0, 0.1f, shell, flash),
+                Weapon(WeaponType.Bomb, 0, 0, 20, 10000, 0, 0, 0.1f, shell, flash),
             };
 
             GameObject grenade = Prefab("Grenade");
