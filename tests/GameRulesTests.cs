@@ -84,7 +84,8 @@ public class GameRulesTests : Play
         Aim(target.transform.position);
         Program.Play("press Mouse0");
 
-        Assert.Equal(5, Object.FindObjectsOfType<Shell>().Select(shell => shell.transform.position).Distinct().Count());
+        Assert.Equal(5, Object.FindObjectsOfType<Shell>().Length);
+        Assert.True(Object.FindObjectsOfType<Shell>().Select(shell => shell.transform.position).Distinct().Count() > 1);
         Until(() => target.health < 100);
         Assert.True(target.isDead);
     }

@@ -1,4 +1,3 @@
-using System.Linq;
 using RiptideNetworking;
 using Steamworks;
 using UnityEngine;
@@ -41,8 +40,7 @@ public class NetworkTests : Play
         Host();
         using Joiner bob = new Joiner("Bob");
         Until(() => ClientPlayer.List.Count == 2);
-        bob.Send("screen");
-        Until(() => bob.Output.Contains("player [LOCAL] Player 2 (Bob)"));
+        bob.Sees("player [LOCAL] Player 2 (Bob)");
 
         ClientPlayer alice = ClientPlayer.localPlayer, joined = ClientPlayer.List[2];
         Assert.Equal((1, 2), (alice.Team, joined.Team));
@@ -74,7 +72,7 @@ public class NetworkTests : Play
     {
         Host();
         using Joiner bob = new Joiner("Bob");
-        Until(() => ClientPlayer.List.Count == 2);
+        bob.Sees("player [LOCAL] Player 2 (Bob)");
         bob.Send("press Return");
         bob.Send("type Chat hello there");
         bob.Send("press Return");
@@ -122,12 +120,48 @@ public class NetworkTests : Play
         Assert.Equal("0", PlayerUI.Singleton.team2Score.text);
     }
 
+    /// <summary>
+    /// The joiner attacks with the bomb: drops it, walks into it, plants it; the host then
+    /// defuses it, or lets it explode.
+    /// </summary>
+    [Theory]
+    [InlineData(true, 1)]
+    [InlineData(false, 2)]
+    public void TheBombIsDroppedPickedUpPlantedThenDefusedOrExplodes(bool defuse, int winners)
+    {
+        Host();
+        using Joiner bob = new Joiner("Bob");
+        Until(() => ClientPlayer.List.Count == 2);
+        Program.Play("press Escape");
+        Program.Play("click Start");
+        Frames(4.5f + CONSTANTS.preRoundTime);
+        Until(() => ClientPlayer.localPlayer.roundState == RoundState.InGame && ClientPlayer.List[2].transform.position.y < 0.1f);
+
+        bob.Send("press G");
+        Until(() => BombPickup.Singleton != null);
+        bob.Send("hold W\nwait 0.6\nrelease W");
+        Until(() => BombPickup.Singleton == null);
+        bob.Send("press 2\nhold Mouse0\nwait 4\nrelease Mouse0");
+        Until(() => GroundBombManager.Singleton != null);
+        Assert.Contains("VisualMessage: The Bomb has been planted.", Program.Screenshot());
+
+        if (defuse)
+        {
+            Vector3 bomb = GroundBombManager.Singleton.transform.position;
+            ClientPlayer.localPlayer.transform.position = new Vector3(bomb.x + 1, 0, bomb.z);
+            Program.Play("hold E");
+        }
+        Frames(defuse ? 10.5f : 41);
+        Until(() => Program.Screenshot().Contains("VisualMessage: TEAM " + winners + " WON THE ROUND!"));
+        Assert.Equal(defuse, GroundBombManager.Singleton != null);
+    }
+
     [Fact]
     public void LeavingClearsThePlayers()
     {
         Host();
         using Joiner bob = new Joiner("Bob");
-        Until(() => ClientPlayer.List.Count == 2);
+        bob.Sees("player [LOCAL] Player 2 (Bob)");
         Program.Play("press Escape");
         Program.Play("click Leave");
         Frames(0.1f);
@@ -135,9 +169,7 @@ public class NetworkTests : Play
         Assert.Empty(ClientPlayer.List);
         Assert.Empty(ServerPlayer.List);
         Assert.Contains("button Host", Program.Screenshot());
-        bob.Send("wait 0.5");
-        bob.Send("screen");
-        Until(() => bob.Output.Contains("button Host"));
-        Assert.Contains("Player Count: 0", bob.Output.Split("--- screen").Last());
+        bob.Sees("Player Count: 0");
+        bob.Sees("button Host");
     }
 }

@@ -102,6 +102,23 @@ public class Play : IDisposable
 
         public void Send(string line) => process.StandardInput.WriteLine(line);
 
+        /// <summary>
+        /// Looks at the joiner's screen every half second until it shows the text.
+        /// </summary>
+        public void Sees(string text)
+        {
+            Stopwatch asked = null;
+            Until(() =>
+            {
+                if (asked == null || asked.Elapsed.TotalSeconds > 0.5)
+                {
+                    Send("screen");
+                    asked = Stopwatch.StartNew();
+                }
+                return Output.Contains(text);
+            });
+        }
+
         public void Dispose()
         {
             Send("quit");
