@@ -157,6 +157,22 @@ public class NetworkTests : Play
     }
 
     [Fact]
+    public void AJoinerWhoQuitsIsRemovedAndAHiddenLobbyTakesNoOne()
+    {
+        Host();
+        Joiner bob = new Joiner("Bob");
+        Until(() => ClientPlayer.List.Count == 2);
+        bob.Dispose();
+        Until(() => ClientPlayer.List.Count == 1 && ServerPlayer.List.Count == 1);
+
+        LobbyManager.Singleton.UpdateLobbyVisibility(false);
+        using Joiner carol = new Joiner("Carol");
+        carol.Sees("connection closed by the server");
+        Assert.Single(ServerPlayer.List);
+        Assert.Single(ClientPlayer.List);
+    }
+
+    [Fact]
     public void LeavingClearsThePlayers()
     {
         Host();
