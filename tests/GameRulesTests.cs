@@ -20,6 +20,25 @@ public class GameRulesTests : Play
         Me.roundState = RoundState.InGame;
     }
 
+    /// <summary>
+    /// Buys a gun in the pre-round and takes it in hand (the second bought weapon), for the round.
+    /// </summary>
+    static void Equip(string buy)
+    {
+        Me.roundState = RoundState.PreRound;
+        Program.Play("click " + buy);
+        Program.Play("press 2");
+        Me.roundState = RoundState.InGame;
+    }
+
+    static ClientPlayer ShootAt(Vector3 at)
+    {
+        ClientPlayer target = Other(at);
+        Aim(at);
+        Program.Play("press Mouse0");
+        return target;
+    }
+
     [Theory]
     [InlineData(RoundState.InGame, true)]
     [InlineData(RoundState.PreRound, false)]
@@ -57,15 +76,8 @@ public class GameRulesTests : Play
     {
         InRound();
         if (buy != null)
-        {
-            Me.roundState = RoundState.PreRound;
-            Program.Play("click " + buy);
-            Program.Play("press 2");
-            Me.roundState = RoundState.InGame;
-        }
-        ClientPlayer target = Other(new Vector3(0, height, 5));
-        Aim(target.transform.position);
-        Program.Play("press Mouse0");
+            Equip(buy);
+        ClientPlayer target = ShootAt(new Vector3(0, height, 5));
         Until(() => target.health < 100);
 
         Assert.Equal(health, target.health);
@@ -76,13 +88,8 @@ public class GameRulesTests : Play
     public void TheShotgunHitsTheHeadAndSpreadsItsPellets()
     {
         InRound();
-        Me.roundState = RoundState.PreRound;
-        Program.Play("click BuyShotgun");
-        Program.Play("press 2");
-        Me.roundState = RoundState.InGame;
-        ClientPlayer target = Other(new Vector3(0, 0, 2));
-        Aim(target.transform.position);
-        Program.Play("press Mouse0");
+        Equip("BuyShotgun");
+        ClientPlayer target = ShootAt(new Vector3(0, 0, 2));
 
         Assert.Equal(5, Object.FindObjectsOfType<Shell>().Length);
         Assert.True(Object.FindObjectsOfType<Shell>().Select(shell => shell.transform.position).Distinct().Count() > 1);
@@ -94,13 +101,8 @@ public class GameRulesTests : Play
     public void AGrenadeNearAPlayerHitsItAndShowsTheHitMarker()
     {
         InRound();
-        Me.roundState = RoundState.PreRound;
-        Program.Play("click BuyGrenadeLauncher");
-        Program.Play("press 2");
-        Me.roundState = RoundState.InGame;
-        ClientPlayer target = Other(new Vector3(0, 0, 15));
-        Aim(target.transform.position);
-        Program.Play("press Mouse0");
+        Equip("BuyGrenadeLauncher");
+        ClientPlayer target = ShootAt(new Vector3(0, 0, 15));
         Until(() => PlayerUI.Singleton.hitmarker.gameObject.activeSelf, 2);
 
         Until(() => target.health == 40);

@@ -14,6 +14,22 @@ public class NetworkTests : Play
         probe = (message.GetVector3(), message.GetQuaternion(), message.GetCSteamID());
     }
 
+    /// <summary>
+    /// Hosts, lets Bob join, starts the game and plays through the countdown and the pre-round
+    /// until both stand on the ground in the round.
+    /// </summary>
+    static Joiner StartRoundWithBob()
+    {
+        Host();
+        Joiner bob = new Joiner("Bob");
+        Until(() => ClientPlayer.List.Count == 2);
+        Program.Play("press Escape");
+        Program.Play("click Start");
+        Frames(4.5f + CONSTANTS.preRoundTime);
+        Until(() => ClientPlayer.localPlayer.roundState == RoundState.InGame && ClientPlayer.List[2].transform.position.y < 0.1f);
+        return bob;
+    }
+
     [Fact]
     public void VectorsQuaternionsAndSteamIdsArriveIntact()
     {
@@ -48,7 +64,7 @@ public class NetworkTests : Play
         Assert.Contains("player [NON LOCAL] Player 1 (Alice) at", bob.Output);
         Assert.DoesNotContain("VersionWarning", Program.Screenshot() + bob.Output);
         // No Steam here: both team pictures show the default one.
-        Assert.Equal(PlayerUI.Singleton.defaultPFP, PlayerUI.Singleton.team2PFP[0].sprite);
+        Until(() => PlayerUI.Singleton.team2PFP[0].enabled && PlayerUI.Singleton.team2PFP[0].sprite == PlayerUI.Singleton.defaultPFP);
     }
 
     [Theory]
@@ -98,14 +114,8 @@ public class NetworkTests : Play
     [Fact]
     public void AHitTakesHealthAndADeathEndsTheRound()
     {
-        Host();
-        using Joiner bob = new Joiner("Bob");
-        Until(() => ClientPlayer.List.Count == 2);
-        Program.Play("press Escape");
-        Program.Play("click Start");
-        Frames(4.5f + CONSTANTS.preRoundTime);
+        using Joiner bob = StartRoundWithBob();
         ClientPlayer target = ClientPlayer.List[2];
-        Until(() => ClientPlayer.localPlayer.roundState == RoundState.InGame && target.transform.position.y < 0.1f);
         float money = ShopManager.Money;
 
         Aim(target.transform.position);
@@ -129,21 +139,14 @@ public class NetworkTests : Play
     [InlineData(false, 2)]
     public void TheBombIsDroppedPickedUpPlantedThenDefusedOrExplodes(bool defuse, int winners)
     {
-        Host();
-        using Joiner bob = new Joiner("Bob");
-        Until(() => ClientPlayer.List.Count == 2);
-        Program.Play("press Escape");
-        Program.Play("click Start");
-        Frames(4.5f + CONSTANTS.preRoundTime);
-        Until(() => ClientPlayer.localPlayer.roundState == RoundState.InGame && ClientPlayer.List[2].transform.position.y < 0.1f);
+        using Joiner bob = StartRoundWithBob();
 
         bob.Send("press G");
         Until(() => BombPickup.Singleton != null);
         bob.Send("hold W\nwait 0.6\nrelease W");
         Until(() => BombPickup.Singleton == null);
         bob.Send("press 2\nhold Mouse0\nwait 4\nrelease Mouse0");
-        Until(() => GroundBombManager.Singleton != null);
-        Assert.Contains("VisualMessage: The Bomb has been planted.", Program.Screenshot());
+        Until(() => GroundBombManager.Singleton != null && Program.Screenshot().Contains("VisualMessage: The Bomb has been planted."));
 
         if (defuse)
         {
