@@ -18,8 +18,6 @@ public static class EngineLoop
     static readonly List<(Object obj, double time)> doomed = new();
     static readonly List<Coroutine> routines = new();
 
-    // The last exception a script threw inside the loop (logged, then the loop goes on, as in Unity).
-    public static Exception LastException { get; private set; }
 
     internal enum M { Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit, OnCollisionEnter }
     static readonly string[] names = Enum.GetNames(typeof(M));
@@ -54,7 +52,8 @@ public static class EngineLoop
         catch (Exception e) { Report(e); }
     }
 
-    internal static void Report(Exception e) { LastException = e; Console.WriteLine(e); }
+    // A script's exception is logged and the loop goes on, as in Unity.
+    internal static void Report(Exception e) => Console.WriteLine(e);
 
     static IList Registry(Component c) => c is MonoBehaviour ? behaviours : c is Collider ? colliders : c is Rigidbody ? bodies : c is Camera ? cameras : null;
     internal static void Register(Component c) => Registry(c)?.Add(c);
@@ -234,7 +233,6 @@ public static class EngineLoop
         Physics.contacts.Clear();
         Input.Clear();
         Time.Clear();
-        LastException = null;
     }
 }
 

@@ -49,16 +49,10 @@ public class AudioClip : Object
 public class AudioSource : Behaviour
 {
     public AudioClip lastClip;
-    public int playCount;
-    public static AudioClip lastClipAtPoint;
 
-    public void PlayOneShot(AudioClip clip, float volumeScale = 1)
-    {
-        lastClip = clip;
-        playCount++;
-    }
+    public void PlayOneShot(AudioClip clip, float volumeScale = 1) => lastClip = clip;
 
-    public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1) => lastClipAtPoint = clip;
+    public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1) { }
 }
 
 public class Material : Object
