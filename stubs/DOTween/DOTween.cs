@@ -7,7 +7,7 @@ using UnityEngine.UI;
 namespace DG.Tweening;
 
 public enum Ease { Linear, InOutSine, OutQuint, OutExpo, InBack }
-public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+public enum RotateMode { Fast }
 
 public class Tween
 {

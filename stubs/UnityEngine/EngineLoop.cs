@@ -108,7 +108,6 @@ public static class EngineLoop
     {
         c.frame = Time.frameCount;
         c.until = -1;
-        c.wait = null;
         while (!c.done)
         {
             if (c.stack.Count == 0) { c.done = true; break; }
@@ -122,7 +121,6 @@ public static class EngineLoop
                 case IEnumerator inner: c.stack.Add(inner); continue;
                 case WaitForSeconds w: c.until = Time.now + w.seconds; c.real = false; return;
                 case WaitForSecondsRealtime r: c.until = Time.unscaledNow + r.seconds; c.real = true; return;
-                case Coroutine other: c.wait = other; return;
                 default: return;
             }
         }
@@ -134,7 +132,7 @@ public static class EngineLoop
         {
             if (c.done) continue;
             if (c.owner.destroyed || !c.owner.go.activeInHierarchy) { c.done = true; continue; }
-            if (c.frame == Time.frameCount || (c.wait != null && !c.wait.done)) continue;
+            if (c.frame == Time.frameCount) continue;
             if ((c.real ? Time.unscaledNow : Time.now) + 1e-6 >= c.until) Step(c);
         }
         routines.RemoveAll(c => c.done);
@@ -296,8 +294,8 @@ static class Cloner
 
     static bool IsClosure(Type t) => t.Name.Contains("DisplayClass");
 
-    // Objects inside the original map to their clones; arrays, lists, dictionaries, [Serializable]
-    // classes and closures are copied; anything else (assets, outside objects) is kept.
+    // Objects inside the original map to their clones; arrays, lists and closures are copied;
+    // anything else (assets, outside objects) is kept.
     static object Remap(object v, Dictionary<object, object> map)
     {
         if (v == null || v is Object && !map.ContainsKey(v) || v is string) return v;
@@ -313,14 +311,13 @@ static class Cloner
             return c;
         }
         var def = t.IsGenericType ? t.GetGenericTypeDefinition() : null;
-        if (def == typeof(Dictionary<,>)) return map[v] = Activator.CreateInstance(t, v);
         if (def == typeof(List<>))
         {
             var l = (IList)(map[v] = Activator.CreateInstance(t));
             foreach (var e in (IList)v) l.Add(Remap(e, map));
             return l;
         }
-        if (t.IsValueType || (t.Namespace ?? "").StartsWith("System") || !(IsClosure(t) || t.IsDefined(typeof(SerializableAttribute), false))) return v;
+        if (!IsClosure(t)) return v;
         var copy = map[v] = memberwise.Invoke(v, null);
         RemapFields(copy, map);
         return copy;

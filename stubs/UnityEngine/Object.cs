@@ -145,7 +145,6 @@ public sealed class Coroutine : YieldInstruction
     internal readonly List<IEnumerator> stack = new();
     internal double until = -1;
     internal bool real, done;
-    internal Coroutine wait;
     internal int frame;
 }
 
