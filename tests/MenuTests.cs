@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Cinemachine;
 using UnityEngine.Audio;
 using Xunit;
 
@@ -37,6 +38,39 @@ public class MenuTests : Play
         IEnumerable<Type> scripts = typeof(ClientPlayer).Assembly.GetTypes()
             .Where(type => type.IsSubclassOf(typeof(MonoBehaviour)) && !type.IsAbstract && !unused.Contains(type));
         Assert.DoesNotContain(scripts, type => !placed.Contains(type));
+    }
+
+    /// <summary>
+    /// Escape toggles between mouse-look and the pause menu with a free cursor; the mouse turns the
+    /// rig by its sensitivity times the setting; a dead player spectates a living one.
+    /// </summary>
+    [Fact]
+    public void TheViewTurnsPausesAndSpectates()
+    {
+        Host();
+        Program.Play("press Escape");
+        string paused = Program.Screenshot();
+        foreach (string shown in new[] { "button Start", "button Leave", "slider Volume", "slider Sensitivity", "slider Resolution" })
+            Assert.Contains(shown, paused);
+        Assert.Equal((CursorLockMode.None, true), (Cursor.lockState, Cursor.visible));
+
+        Program.Play("slide Sensitivity 2");
+        Program.Play("press Escape");
+        Assert.DoesNotContain("button Leave", Program.Screenshot());
+        Assert.Equal((CursorLockMode.Locked, false), (Cursor.lockState, Cursor.visible));
+
+        Transform rig = ClientPlayer.localPlayer.controller.cam;
+        float yaw = rig.eulerAngles.y;
+        Program.Play("mouse 0.1 0");
+        Program.Frame();
+        Assert.Equal(yaw + 0.1f * 100 * 2, rig.eulerAngles.y, 3);
+
+        ClientPlayer other = Other(new Vector3(0, 0, 5));
+        ClientPlayer.localPlayer.DealDamage(100, false);
+        Frames(0.1f);
+        CinemachineFreeLook spectator = GameObject.Find("SpectatorCamera").GetComponent<CinemachineFreeLook>();
+        Assert.Null(Camera.main);
+        Assert.Equal((true, other.transform, other.transform), (spectator.gameObject.activeSelf, spectator.Follow, spectator.LookAt));
     }
 
     /// <summary>

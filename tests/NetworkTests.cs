@@ -1,3 +1,4 @@
+using System.Reflection;
 using RiptideNetworking;
 using Steamworks;
 using UnityEngine;
@@ -128,6 +129,28 @@ public class NetworkTests : Play
         Until(() => PlayerUI.Singleton.team1Score.text == "1");
 
         Assert.Equal("0", PlayerUI.Singleton.team2Score.text);
+    }
+
+    /// <summary>
+    /// A team that wins its tenth round ends the match: the server tells everyone to leave, and
+    /// both players end at the main menu with no players and no server.
+    /// </summary>
+    [Fact]
+    public void TheTenthRoundWonEndsTheMatchForEveryone()
+    {
+        using Joiner bob = StartRoundWithBob();
+        typeof(GameStateManager).GetField("team1Score", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GameStateManager.Singleton, 9);
+
+        Aim(ClientPlayer.List[2].transform.position);
+        Program.Play("hold Mouse0");
+        Until(() => ClientPlayer.List.Count == 0);
+        Program.Play("release Mouse0");
+
+        Assert.Empty(ServerPlayer.List);
+        Assert.False(NetworkManager.Singleton.Server.IsRunning);
+        Assert.Contains("button Host", Program.Screenshot());
+        bob.Sees("Player Count: 0");
+        bob.Sees("button Host");
     }
 
     /// <summary>
