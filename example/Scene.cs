@@ -190,8 +190,10 @@ public static class Scene
         Obj("WeaponCamera", mainCamera.transform).AddComponent<Camera>();
         GameObject spectator = Obj("SpectatorCamera", rig.transform);
         spectator.AddComponent<Camera>();
-        CinemachineFreeLook freeLook = spectator.AddComponent<CinemachineFreeLook>();
         spectator.SetActive(false);
+        GameObject spectatorRig = Obj("SpectatorRig", rig.transform);
+        CinemachineFreeLook freeLook = spectatorRig.AddComponent<CinemachineFreeLook>();
+        spectatorRig.SetActive(false);
         Set(cameraController, "sensitivity", 100f, "headTarget", head, "followSmoothing", 20f, "camChild", holder,
             "spectatorCam", spectator.transform, "spectatorRig", freeLook);
 

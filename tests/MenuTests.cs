@@ -68,8 +68,9 @@ public class MenuTests : Play
         ClientPlayer other = Other(new Vector3(0, 0, 5));
         ClientPlayer.localPlayer.DealDamage(100, false);
         Frames(0.1f);
-        CinemachineFreeLook spectator = GameObject.Find("SpectatorCamera").GetComponent<CinemachineFreeLook>();
+        CinemachineFreeLook spectator = GameObject.Find("SpectatorRig").GetComponent<CinemachineFreeLook>();
         Assert.Null(Camera.main);
+        Assert.NotNull(GameObject.Find("SpectatorCamera"));
         Assert.Equal((true, other.transform, other.transform), (spectator.gameObject.activeSelf, spectator.Follow, spectator.LookAt));
     }
 
