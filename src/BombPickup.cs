@@ -6,20 +6,22 @@ public class BombPickup : MonoBehaviour
 
     private void Awake()
     {
-        // Destroy happens at frame end, so Singleton still ends up pointing at this duplicate.
         if (Singleton)
+        {
             Destroy(gameObject);
+            return;
+        }
 
         Singleton = this;
     }
 
     /// <summary>
-    /// OnDestroy on a destroyed duplicate also clears Singleton, even when another instance is
-    /// still alive.
+    /// A destroyed duplicate leaves Singleton to the live pickup.
     /// </summary>
     private void OnDestroy()
     {
-        Singleton = null;
+        if (Singleton == this)
+            Singleton = null;
     }
 
     private void OnCollisionEnter(Collision other)

@@ -31,7 +31,7 @@ public class Bullet : MonoBehaviour
             }
         }
 
-        GetComponent<AudioSource>().PlayOneShot(explosionSound);
+        AudioSource.PlayClipAtPoint(explosionSound, transform.position);
         Instantiate(explosion, transform.position, Quaternion.identity);
 
         Destroy(gameObject);

@@ -46,10 +46,10 @@ public class CameraController : MonoBehaviour
     {
         if(spectatorMode)
         {
-            if(!spectatorCam.gameObject.activeSelf)
+            if(!spectatorCam.gameObject.activeSelf || !ClientPlayer.List.ContainsKey(currentPlayer))
             {
                 // The last living player in list order becomes the spectated target whenever the
-                // spectator camera is off.
+                // spectator camera is off or the spectated player has left.
                 foreach (ClientPlayer player in ClientPlayer.List.Values)
                 {
                     if (!player.isDead)
@@ -60,28 +60,27 @@ public class CameraController : MonoBehaviour
             if(Input.GetKeyDown(KeyCode.Mouse1))
             {
                 bool break_ = false;
-                // Goes forward from the current target and keeps overwriting, so it ends on the
-                // last living player after it.
+                // Goes forward from the current target to the next living player after it.
                 foreach(ClientPlayer player_ in ClientPlayer.List.Values)
                 {
-                    if (player_.id == currentPlayer) break_ = true;
                     if (break_)
                         if (!player_.isDead)
-                        { currentPlayer = player_.id; }
+                        { currentPlayer = player_.id; break; }
+                    if (player_.id == currentPlayer) break_ = true;
                 }
             }
 
             if(Input.GetKeyDown(KeyCode.Mouse0))
             {
                 bool break_ = false;
-                // Same walk in reverse order, picking the earliest living player before the
+                // Same walk in reverse order, picking the nearest living player before the
                 // current one.
                 foreach(ClientPlayer player_ in ClientPlayer.List.Values.Reverse())
                 {
-                    if (player_.id == currentPlayer) break_ = true;
                     if (break_)
                         if (!player_.isDead)
-                        { currentPlayer = player_.id; }
+                        { currentPlayer = player_.id; break; }
+                    if (player_.id == currentPlayer) break_ = true;
                 }
             }
 
@@ -89,10 +88,12 @@ public class CameraController : MonoBehaviour
             camChild.gameObject.SetActive(false);
             spectatorRig.gameObject.SetActive(true);
 
-            // Throws if currentPlayer is no longer in the list, for example after that player
-            // leaves.
-            spectatorRig.Follow = ClientPlayer.List[currentPlayer].transform;
-            spectatorRig.LookAt = ClientPlayer.List[currentPlayer].transform;
+            // With no living player left to pick, the rig stays where it was.
+            if (ClientPlayer.List.TryGetValue(currentPlayer, out ClientPlayer spectated))
+            {
+                spectatorRig.Follow = spectated.transform;
+                spectatorRig.LookAt = spectated.transform;
+            }
         }
         else
         {

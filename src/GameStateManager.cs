@@ -33,7 +33,10 @@ public class GameStateManager : MonoBehaviour
     private void Awake()
     {
         if (Singleton)
+        {
             Destroy(this);
+            return;
+        }
 
         Singleton = this;
         currentState = GameState.NotStarted;
@@ -51,6 +54,8 @@ public class GameStateManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (Singleton != this)
+            return;
         Singleton.StopAllCoroutines();
         Singleton = null;
     }
@@ -214,7 +219,7 @@ public class GameStateManager : MonoBehaviour
 
         //Now send player spawn information
         bool hasBomb = false;
-        int randomBombHolderIndex = UnityEngine.Random.Range(1, team2PlayersAlive + 1); //Random player in attacking team is selected to give bomb to..
+        int randomBombHolderIndex = UnityEngine.Random.Range(1, attackersIds.Count + 1); //Random player in attacking team is selected to give bomb to..
         int team1Index = 1;
 
         ushort pIDtoSend;

@@ -14,7 +14,10 @@ public class GroundBombManager : MonoBehaviour
 
     private void Awake() {
         if(Singleton)
-            Destroy(this);
+        {
+            Destroy(gameObject);
+            return;
+        }
 
         Singleton = this;
 

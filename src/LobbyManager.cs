@@ -12,7 +12,10 @@ public class LobbyManager : MonoBehaviour
     private void Awake()
     {
         if (Singleton)
+        {
             Destroy(this);
+            return;
+        }
 
         Singleton = this;
     }

@@ -12,7 +12,10 @@ public class LobbyMenu : MonoBehaviour
     /// </summary>
     private void Awake() {
         if(Singleton)
+        {
             Destroy(this);
+            return;
+        }
 
         Singleton = this;
 

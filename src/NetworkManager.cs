@@ -27,7 +27,10 @@ public class NetworkManager : MonoBehaviour
     private void Awake()
     {
         if (Singleton)
+        {
             Destroy(this);
+            return;
+        }
 
         Singleton = this;
 

@@ -19,7 +19,10 @@ public class NetworkUIManager : MonoBehaviour
     private void Awake()
     {
         if (Singleton)
+        {
             Destroy(this);
+            return;
+        }
 
         Singleton = this;
     }

@@ -210,7 +210,7 @@ public class PlayerController : MonoBehaviour
         if (localVel.magnitude > maxSpeed)
         {
             float prevY = rb.velocity.y;
-            Vector3 moveVel = rb.velocity.normalized * maxSpeed;
+            Vector3 moveVel = new Vector3(rb.velocity.x, 0, rb.velocity.z).normalized * maxSpeed;
             rb.velocity = new Vector3(moveVel.x, prevY, moveVel.z);
         }
     }

@@ -21,7 +21,7 @@ public class PlayerUI : MonoBehaviour
     public static PlayerUI Singleton { get; set; }
     private void Awake()
     {
-        if (Singleton) Destroy(this);
+        if (Singleton) { Destroy(this); return; }
         Singleton = this;
 
         foreach (Image pfp in team1PFP)

@@ -18,7 +18,10 @@ public class ServerEnvironment : MonoBehaviour
 
     private void Awake() {
         if(Singleton)
+        {
             Destroy(this);
+            return;
+        }
 
         Singleton = this;
     }

@@ -7,7 +7,10 @@ public class ServerTransform : MonoBehaviour
     void Awake()
     {
         if (Singleton)
+        {
             Destroy(this);
+            return;
+        }
 
         Singleton = this;
     }

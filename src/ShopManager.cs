@@ -13,7 +13,10 @@ public class ShopManager : MonoBehaviour
 
     private void Awake() {
         if(Singleton)
+        {
             Destroy(this);
+            return;
+        }
 
         Singleton = this;
 
@@ -21,7 +24,8 @@ public class ShopManager : MonoBehaviour
     }
 
     private void OnDestroy() {
-        Singleton = null;
+        if (Singleton == this)
+            Singleton = null;
     }
 
     public void ResetState() {

@@ -50,7 +50,7 @@ public class Shotgun : MonoBehaviour, Weapon
             }
             if(targetPos != null)
             {
-                return;
+                continue;
             }
             if (Physics.Raycast(cam.position, cam.forward + (tip.right + tip.up) * randomOffsets[i], out RaycastHit hit, data.range))
                if (hit.transform.TryGetComponent<ClientPlayer>(out var player))

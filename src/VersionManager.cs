@@ -13,6 +13,7 @@ public class VersionManager : MonoBehaviour
         if (Singleton)
         {
             Destroy(this);
+            return;
         }
         Singleton = this;
     }

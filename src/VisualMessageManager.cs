@@ -12,7 +12,10 @@ public class VisualMessageManager : MonoBehaviour
     private void Awake()
     {
         if (Singleton)
+        {
             Destroy(this);
+            return;
+        }
 
         Singleton = this;
         messageText.gameObject.SetActive(false);

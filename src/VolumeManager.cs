@@ -10,6 +10,7 @@ public class VolumeManager : MonoBehaviour
     private void Awake() {
         if (Singleton) {
             Destroy(this);
+            return;
         }
         Singleton = this;
     }

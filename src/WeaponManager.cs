@@ -29,6 +29,7 @@ public partial class WeaponManager : MonoBehaviour
         if (Singleton)
         {
             Destroy(this);
+            return;
         }
 
         Singleton = this;

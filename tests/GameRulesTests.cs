@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using RiptideNetworking;
 using UnityEngine;
 using Xunit;
 
@@ -95,7 +97,16 @@ public class GameRulesTests : Play
         Assert.True(Object.FindObjectsOfType<Shell>().Select(shell => shell.transform.position).Distinct().Count() > 1);
         Until(() => target.health < 100);
         Assert.True(target.isDead);
+
+        // The target's own shot, replayed here as its messages arrive, fires all five pellets too.
+        int shells = Object.FindObjectsOfType<Shell>().Length;
+        Receive("ReceiveWeaponSwitch", Message.Create(MessageSendMode.reliable, 0).Add(target.id).Add((int)WeaponType.Shotgun));
+        Receive("ReceivePlayerShot", Message.Create(MessageSendMode.reliable, 0).Add(target.id).Add(Me.transform.position));
+        Assert.Equal(shells + 5, Object.FindObjectsOfType<Shell>().Length);
     }
+
+    static void Receive(string handler, Message message) =>
+        typeof(WeaponSwitcher).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { message });
 
     [Fact]
     public void AGrenadeNearAPlayerHitsItAndShowsTheHitMarker()
@@ -147,6 +158,51 @@ public class GameRulesTests : Play
         Program.Play("release LeftShift");
         Frames(0.1f);
         Assert.True(tired < 1 && Me.controller.stamina > tired && Me.controller.stamina < tired + 0.1f);
+    }
+
+    /// <summary>
+    /// Running forward too fast in the air is capped to the same horizontal speed whether falling
+    /// or not.
+    /// </summary>
+    [Fact]
+    public void FallingKeepsTheCappedHorizontalSpeed()
+    {
+        InRound();
+        Rigidbody body = Me.GetComponent<Rigidbody>();
+        Program.Play("hold W");
+        Frames(0.1f);
+        float Capped(float fall)
+        {
+            Me.transform.position = new Vector3(0, 30, 0);
+            body.velocity = Me.controller.orientation.forward * 100 + new Vector3(0, fall, 0);
+            Frames(0.1f);
+            return new Vector2(body.velocity.x, body.velocity.z).magnitude;
+        }
+
+        Assert.Equal(Capped(0), Capped(-100), 3);
+    }
+
+    /// <summary>
+    /// Team 1 attacks in even rounds: alone against two defenders, it gets the bomb every time.
+    /// </summary>
+    [Fact]
+    public void TheBombGoesToAnAttackerWhenTheTeamsDiffer()
+    {
+        Host();
+        foreach (ushort id in new ushort[] { 2, 3 })
+        {
+            ServerPlayer defender = new ServerPlayer { Team = 2 };
+            typeof(ServerPlayer).GetProperty("ID").SetValue(defender, id);
+            ServerPlayer.List.Add(id, defender);
+        }
+        MethodInfo startPreRound = typeof(GameStateManager).GetMethod("StartPreRound", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        for (int round = 2; round <= 40; round += 2)
+        {
+            GameStateManager.currentRound = round - 1;
+            startPreRound.Invoke(GameStateManager.Singleton, null);
+            Assert.Equal(1, GameStateManager.Singleton.bombHolderId);
+        }
     }
 
     [Fact]

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Cinemachine;
+using Steamworks;
+using Object = UnityEngine.Object;
 using UnityEngine.Audio;
 using Xunit;
 
@@ -72,7 +74,43 @@ public class MenuTests : Play
         Assert.Null(Camera.main);
         Assert.NotNull(GameObject.Find("SpectatorCamera"));
         Assert.Equal((true, other.transform, other.transform), (spectator.gameObject.activeSelf, spectator.Follow, spectator.LookAt));
+
+        // The mouse buttons step to the next and the previous living player; one who leaves is
+        // replaced by the last living player.
+        ClientPlayer.Spawn(3, "Carol", Vector3.zero, 1, Application.version, CSteamID.Nil, false);
+        ClientPlayer.Spawn(4, "Dave", Vector3.zero, 2, Application.version, CSteamID.Nil, false);
+        ushort[] followed = new[] { "Mouse1", "Mouse1", "Mouse0" }.Select(button =>
+        {
+            Program.Play("press " + button);
+            Program.Frame();
+            return spectator.Follow.GetComponent<ClientPlayer>().id;
+        }).ToArray();
+        Assert.Equal(new ushort[] { 3, 4, 3 }, followed);
+        Object.Destroy(ClientPlayer.List[3].gameObject);
+        Frames(0.1f);
+        Assert.Same(ClientPlayer.List[4].transform, spectator.Follow);
     }
+
+    /// <summary>
+    /// A manager that wakes while another is in charge goes, and leaves the first in charge.
+    /// </summary>
+    [Fact]
+    public void ASecondManagerLeavesTheFirstInCharge()
+    {
+        Host();
+        new GameObject("Pickup").AddComponent<BombPickup>();
+        new GameObject("Bomb").AddComponent<GroundBombManager>();
+        Type[] managers = { typeof(BombPickup), typeof(GroundBombManager), typeof(GameStateManager), typeof(VersionManager), typeof(WeaponManager), typeof(VolumeManager), typeof(LobbyMenu), typeof(ShopManager) };
+        object[] first = managers.Select(Current).ToArray();
+        foreach (Type type in managers)
+            new GameObject("Second").AddComponent(type);
+        Frames(0.1f);
+
+        Assert.Equal(first, managers.Select(Current));
+        Assert.All(first, manager => Assert.True((Object)manager));
+    }
+
+    static object Current(Type manager) => manager.GetField("Singleton").GetValue(null);
 
     /// <summary>
     /// The pause menu's sliders reach their scripts, and what they set comes back the next time.
