@@ -14,11 +14,11 @@ public class ChatMessageHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call starts its own coroutine, so an older message's pending fade-out can hide a newer
-    /// message early.
+    /// A newer message stops the older one's pending fade-out, so it shows its full five seconds.
     /// </summary>
     public void DisplayChatMessage(string messageToDisplay)
     {
+        StopAllCoroutines();
         StartCoroutine(DelayDisplay(messageToDisplay));
     }
 

@@ -141,8 +141,7 @@ public class NonLocalPlayer : MonoBehaviour
         // jumping.
         if ((Mathf.Abs(nextAnimDirs.x) > 0.5 || Mathf.Abs(nextAnimDirs.y) > 0.5) && !jumping)
             GetComponent<AudioSource>().PlayOneShot(footsteps[Random.Range(0, 5)], 0.5f);
-        // Each 0.3 second step nests another coroutine inside the last one, so the chain keeps
-        // growing for as long as the player exists.
-        yield return ManageFootsteps();
+        // Each 0.3 second step starts the next one and ends, so no chain builds up.
+        StartCoroutine(ManageFootsteps());
     }
 }

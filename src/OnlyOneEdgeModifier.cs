@@ -25,9 +25,8 @@ public class OnlyOneEdgeModifier : ProceduralImageModifier
 		get { return side; }
 		set
 		{
-			// Unlike Radius, changing Side does not mark vertices dirty, so the image may not
-			// redraw until something else does.
 			side = value;
+			_Graphic.SetVerticesDirty();
 		}
 	}
 

@@ -329,7 +329,7 @@ public class PlayerController : MonoBehaviour
         {
             GetComponent<AudioSource>().PlayOneShot(footsteps[Random.Range(0, 5)], 0.2f);
         }
-        yield return ManageFootsteps();
+        StartCoroutine(ManageFootsteps());
     }
     private void OnDrawGizmos()
     {

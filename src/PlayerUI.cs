@@ -146,7 +146,7 @@ public class PlayerUI : MonoBehaviour
             int steamImage = SteamFriends.GetLargeFriendAvatar(client.Value);
             Texture2D profilePic = null;
             Sprite sprite = Singleton.defaultPFP;
-            if (!ClientPlayer.List.ContainsKey(client.Key)) return;
+            if (!ClientPlayer.List.ContainsKey(client.Key)) continue;
             ClientPlayer player = ClientPlayer.List[client.Key];
 
             // If the Steam avatar fails to load, the default sprite stays in place, so the slot

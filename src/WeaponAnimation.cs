@@ -50,7 +50,7 @@ public class WeaponAnimation : MonoBehaviour
         MoveSway();
 
         targetRot = Vector3.Lerp(targetRot, Vector3.zero, Time.deltaTime * returnSpeed);
-        currentRot = Vector3.Slerp(currentRot, targetRot, Time.fixedDeltaTime * snappiness);
+        currentRot = Vector3.Slerp(currentRot, targetRot, Time.deltaTime * snappiness);
         recoilCameraTransform.localRotation = Quaternion.Euler(currentRot);
     }
 
