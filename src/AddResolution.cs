@@ -9,8 +9,7 @@ public class AddResolution : MonoBehaviour
     {
         slider = GetComponent<Slider>();
         // A missing "Res" key reads as 0, so a first launch starts at 1280x720.
-        float myNum = PlayerPrefs.GetInt("Res");
-        slider.value = myNum;
+        slider.value = PlayerPrefs.GetInt("Res");
         // Applying here re-saves the stored index, so opening the menu also reapplies the saved
         // resolution.
         ApplyResolution((int)slider.value);

@@ -19,7 +19,7 @@ public class Bullet : MonoBehaviour
     {
         if (playerShotID == NetworkManager.Singleton.Client.Id)
         {
-            Collider[] colliders = Physics.OverlapSphere(transform.position, 5f, (int)WeaponManager.Singleton.playerMask);
+            Collider[] colliders = Physics.OverlapSphere(transform.position, 5f, WeaponManager.Singleton.playerMask);
             foreach (var c in colliders)
             {
                 if (c.transform.TryGetComponent(out ClientPlayer player))

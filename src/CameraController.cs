@@ -59,28 +59,28 @@ public class CameraController : MonoBehaviour
 
             if(Input.GetKeyDown(KeyCode.Mouse1))
             {
-                bool break_ = false;
+                bool passedCurrent = false;
                 // Goes forward from the current target to the next living player after it.
-                foreach(ClientPlayer player_ in ClientPlayer.List.Values)
+                foreach(ClientPlayer player in ClientPlayer.List.Values)
                 {
-                    if (break_)
-                        if (!player_.isDead)
-                        { currentPlayer = player_.id; break; }
-                    if (player_.id == currentPlayer) break_ = true;
+                    if (passedCurrent)
+                        if (!player.isDead)
+                        { currentPlayer = player.id; break; }
+                    if (player.id == currentPlayer) passedCurrent = true;
                 }
             }
 
             if(Input.GetKeyDown(KeyCode.Mouse0))
             {
-                bool break_ = false;
+                bool passedCurrent = false;
                 // Same walk in reverse order, picking the nearest living player before the
                 // current one.
-                foreach(ClientPlayer player_ in ClientPlayer.List.Values.Reverse())
+                foreach(ClientPlayer player in ClientPlayer.List.Values.Reverse())
                 {
-                    if (break_)
-                        if (!player_.isDead)
-                        { currentPlayer = player_.id; break; }
-                    if (player_.id == currentPlayer) break_ = true;
+                    if (passedCurrent)
+                        if (!player.isDead)
+                        { currentPlayer = player.id; break; }
+                    if (player.id == currentPlayer) passedCurrent = true;
                 }
             }
 

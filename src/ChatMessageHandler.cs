@@ -39,10 +39,10 @@ public class ChatMessageHandler : MonoBehaviour
     private static void ReceiveChatMessage(Message message)
     {
         ushort id = message.GetUShort();
-        string envelop = message.GetString();
+        string text = message.GetString();
 
         // Messages for ids with no non-local player, including the local player, are dropped.
         if (NonLocalPlayer.List.ContainsKey(id))
-            NonLocalPlayer.List[id].chatMessage.DisplayChatMessage(envelop);
+            NonLocalPlayer.List[id].chatMessage.DisplayChatMessage(text);
     }
 }

@@ -118,8 +118,8 @@ public class ClientPlayer : MonoBehaviour
             {
                 if(item.isLocalPlayer)
                 {
-                    var __ = item.GetComponent<WeaponManager>();
-                    __.SendSwitchWeapon(__.currentWeapon);
+                    var weaponManager = item.GetComponent<WeaponManager>();
+                    weaponManager.SendSwitchWeapon(weaponManager.currentWeapon);
                 }
             }
         }

@@ -220,7 +220,7 @@ public class GameStateManager : MonoBehaviour
         //Now send player spawn information
         bool hasBomb = false;
         int randomBombHolderIndex = UnityEngine.Random.Range(1, attackersIds.Count + 1); //Random player in attacking team is selected to give bomb to..
-        int team1Index = 1;
+        int attackerIndex = 1;
 
         ushort pIDtoSend;
         int team1SpawnIndex = 0;
@@ -237,13 +237,13 @@ public class GameStateManager : MonoBehaviour
             if (player.isAttacker)
             {
                 msg.Add(ServerEnvironment.Singleton.team2SpawnPoints[team2SpawnIndex].position);
-                if (team1Index == randomBombHolderIndex && bombHolderId == 0)
+                if (attackerIndex == randomBombHolderIndex && bombHolderId == 0)
                 {
                     bombHolderId = player.ID;
                     hasBomb = true;
                 }
                 team2SpawnIndex++;
-                team1Index++;
+                attackerIndex++;
             }
 
             else

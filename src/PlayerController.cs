@@ -53,7 +53,6 @@ public class PlayerController : MonoBehaviour
 
     private void Awake()
     {
-        CameraController controller = cam.GetComponent<CameraController>();
         graphics = GetComponent<PlayerGraphics>();
         clientPlayer = GetComponent<ClientPlayer>();
 
@@ -196,12 +195,12 @@ public class PlayerController : MonoBehaviour
     private void CounterMove(float x, float y, Vector3 localVel)
     {
         if ((Mathf.Abs(localVel.x) > threshold && x == 0) ||
-            (localVel.x < -0.01f && x > 0) || (localVel.x > threshold && x < 0))
+            (localVel.x < -threshold && x > 0) || (localVel.x > threshold && x < 0))
         {
             rb.AddForce(moveSpeed * orientation.transform.right * Time.deltaTime * -localVel.x * drag);
         }
         if ((Mathf.Abs(localVel.z) > threshold && y == 0) ||
-            (localVel.z < -0.01f && y > 0) || (localVel.z > threshold && y < 0))
+            (localVel.z < -threshold && y > 0) || (localVel.z > threshold && y < 0))
         {
             rb.AddForce(moveSpeed * orientation.transform.forward * Time.deltaTime * -localVel.z * drag);
         }

@@ -115,7 +115,7 @@ public class PlayerUI : MonoBehaviour
     }
 
     [MessageHandler((ushort)ServerToClientId.profilePic)]
-    private static void ReceieveProfilePic(Message message)
+    private static void ReceiveProfilePic(Message message)
     {
         foreach (Image pfp in Singleton.team1PFP)
         {

@@ -70,9 +70,9 @@ public class WeaponAnimation : MonoBehaviour
 
     void TiltSway()
     {
-        var invertNumbers = (float)Mathf.Clamp(inputX * rotationAmount, -maxRotationAmount, maxRotationAmount);
-        var invertNumbers2 = (float)Mathf.Clamp(inputY * rotationAmount, -maxRotationAmount, maxRotationAmount);
-        Quaternion target = Quaternion.Euler(new Vector3(rotationX ? invertNumbers2 : 0, rotationY ? invertNumbers : 0, rotationZ ? invertNumbers : 0));
+        var tiltX = Mathf.Clamp(inputX * rotationAmount, -maxRotationAmount, maxRotationAmount);
+        var tiltY = Mathf.Clamp(inputY * rotationAmount, -maxRotationAmount, maxRotationAmount);
+        Quaternion target = Quaternion.Euler(new Vector3(rotationX ? tiltY : 0, rotationY ? tiltX : 0, rotationZ ? tiltX : 0));
         transform.localRotation = Quaternion.Slerp(transform.localRotation, target * initialRotation, Time.deltaTime * smoothRotation);
     }
 

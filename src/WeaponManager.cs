@@ -255,7 +255,7 @@ public partial class WeaponManager : MonoBehaviour
     {
         {
             Message message = Message.Create(MessageSendMode.reliable, (ushort)ClientToServerId.sendSwitchWeapon);
-            message.Add((int)weaponType);
+            message.Add(weaponType);
             NetworkManager.Singleton.Client.Send(message);
         }
     }
