@@ -238,7 +238,7 @@ public class ClientPlayer : MonoBehaviour
 
         WeaponManager.Singleton.Init();
         // Sets a 20-second countdown; the in-game state sets 120 seconds.
-        NetworkManager.timerValue = 20f;
+        NetworkManager.timerValue = CONSTANTS.preRoundTime;
     }
 
     [MessageHandler((ushort)ServerToClientId.preRoundState)]
@@ -257,7 +257,7 @@ public class ClientPlayer : MonoBehaviour
         else
         {
             localPlayer.roundState = RoundState.InGame;
-            NetworkManager.timerValue = 120f;
+            NetworkManager.timerValue = CONSTANTS.prePlantTime;
         }
     }
     #endregion

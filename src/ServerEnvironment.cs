@@ -33,7 +33,7 @@ public class ServerEnvironment : MonoBehaviour
         // is parented under serverObjectsTransform.
         Instantiate(Singleton.groundBomb, plantPos + Vector3.down * 1.5f, Quaternion.identity, NetworkManager.Singleton.serverObjectsTransform);
         // Planting resets timerValue to 40.
-        NetworkManager.timerValue = 40;
+        NetworkManager.timerValue = CONSTANTS.defuseTime;
 	}
 
     [MessageHandler((ushort)ServerToClientId.spawnBombPickup)]

@@ -45,12 +45,12 @@ public partial class WeaponManager : MonoBehaviour
 
         if(boughtWeapons.Count == 0)
         {
-            boughtWeapons.Add(weapons[1]);
+            boughtWeapons.Add(weapons[(int)WeaponType.Revolver]);
             boughtWeapons[boughtWeapons.Count - 1].isBought = true;
             SwitchWeapon(boughtWeapons[0].Data.type);
         }
 
-        if (boughtWeapons.Contains(weapons[5]))
+        if (boughtWeapons.Contains(weapons[(int)WeaponType.Bomb]))
         {
             RemoveBomb();
         }
@@ -101,7 +101,7 @@ public partial class WeaponManager : MonoBehaviour
             return;
 
 
-        if (Input.GetKeyDown(KeyCode.R) && currentWeapon != 5) 
+        if (Input.GetKeyDown(KeyCode.R) && currentWeapon != (int)WeaponType.Bomb) 
         {
             (weapons[currentWeapon] as MonoBehaviour).StartCoroutine(weapons[currentWeapon].Reload());
             GetComponent<AudioSource>().PlayOneShot(reload);
@@ -192,20 +192,20 @@ public partial class WeaponManager : MonoBehaviour
 
     public void GiveBomb()
     {
-        boughtWeapons.Add(weapons[5]);
+        boughtWeapons.Add(weapons[(int)WeaponType.Bomb]);
         boughtWeapons[boughtWeapons.Count - 1].isBought = true;
     }
 
     public void RemoveBomb()
     {
-        boughtWeapons.Remove(weapons[5]);
-        weapons[5].isBought = false;
+        boughtWeapons.Remove(weapons[(int)WeaponType.Bomb]);
+        weapons[(int)WeaponType.Bomb].isBought = false;
         Singleton.SwitchWeapon(Singleton.boughtWeapons[0].Data.type);
     }
 
     private void SniperManager()
     {
-        if (currentWeapon == 2 && Input.GetKey(KeyCode.Mouse1) && isReloading == false)
+        if (currentWeapon == (int)WeaponType.Sniper && Input.GetKey(KeyCode.Mouse1) && isReloading == false)
         {
             EnableSniper();
         }
@@ -227,7 +227,7 @@ public partial class WeaponManager : MonoBehaviour
     }
     void DisableSniper()
     {
-        if (currentWeapon == 2)
+        if (currentWeapon == (int)WeaponType.Sniper)
         {
             (weapons[currentWeapon] as Sniper).isScoped = false;
         }
